@@ -416,12 +416,14 @@ namespace CorrectionAlgorithm
             // Layer order is reversed in the output. The last input layer becomes output slot
             // group 0 and is kept as an absolute value.
             outCoefsUInt16 = new short[coefsUInt16.Length];
+            // Each layer as the decoder rebuilds it from the reference and the stored differences.
+            short[] rebuiltCoefs = (short[])coefsUInt16.Clone();
 
             short originalDiffValue = 0;
             short result = 0;
             int layerIndex = multiLayerLayerNum - 1;
             // Works from the last layer toward layer 0, so each earlier layer is expressed against
-            // the layer after it.
+            // the layer after it as rebuilt, and clamping errors do not add up across layers.
             for (int i = layerIndex; i >= 0; i--)
             {
                 for (int j = 0; j < _singlePointCoefLengthMultiLayer; j++)
@@ -432,18 +434,19 @@ namespace CorrectionAlgorithm
                     }
                     else
                     {
-                        originalDiffValue = (short)(coefsUInt16[(i) * _singlePointCoefLengthMultiLayer + j] - coefsUInt16[(i + 1) * _singlePointCoefLengthMultiLayer + j]);//i波束与i+1波束的差值，如0波束与1波束的差值
+                        originalDiffValue = (short)(coefsUInt16[(i) * _singlePointCoefLengthMultiLayer + j] - rebuiltCoefs[(i + 1) * _singlePointCoefLengthMultiLayer + j]);//i波束与i+1波束的差值，如0波束与1波束的差值
                         // Clamps the difference to the allowed field range, -63..63 as called from
                         // the layered scheme.
                         originalDiffValue = GetRangeValue(originalDiffValue, minCoefDiff[j], maxCoefDiff[j]);
-                        result = (short)(coefsUInt16[(i + 1) * _singlePointCoefLengthMultiLayer + j] + originalDiffValue);//差值与后一个波束差值，如差值与1波束校正系数相加，得到0波束校正系数
+                        result = (short)(rebuiltCoefs[(i + 1) * _singlePointCoefLengthMultiLayer + j] + originalDiffValue);//差值与后一个波束差值，如差值与1波束校正系数相加，得到0波束校正系数
+                        rebuiltCoefs[i * _singlePointCoefLengthMultiLayer + j] = GetRangeValue(result, 0, 511);
 
                         // If adding the clamped difference would go below zero, the stored
                         // difference instead brings the value exactly to 0.
                         if (result < 0)
                         {
                             outCoefsUInt16[(layerIndex - i) * _singlePointCoefLengthMultiLayer + j] =
-                                (short)(0 - coefsUInt16[(i + 1) * _singlePointCoefLengthMultiLayer + j]);
+                                (short)(0 - rebuiltCoefs[(i + 1) * _singlePointCoefLengthMultiLayer + j]);
 
                             continue;
                         }
@@ -452,7 +455,7 @@ namespace CorrectionAlgorithm
                         if (result > 511)
                         {
                             outCoefsUInt16[(layerIndex - i) * _singlePointCoefLengthMultiLayer + j] =
-                                        (short)(511 - coefsUInt16[(i + 1) * _singlePointCoefLengthMultiLayer + j]);
+                                        (short)(511 - rebuiltCoefs[(i + 1) * _singlePointCoefLengthMultiLayer + j]);
 
                             continue;
                         }

@@ -77,6 +77,11 @@ namespace CorrectionAlgorithm.Tests
                 new short[] { 63, 63, 63 }, new short[] { -63, -63, -63 }));
 
             Assert.Equal(new short[] { 10, 500, 0, -10, 11, 63 }, diffs);
+
+            // Layer 1 is clamped to 0 + 63, so layer 0 differs from that rebuilt 63 by 37, not from 100 by 0.
+            Assert.True(_decompression.SecondMultiLayerCompress(new short[] { 100, 0, 0, 100, 0, 0, 0, 0, 0 }, out diffs, 3,
+                new short[] { 63, 63, 63 }, new short[] { -63, -63, -63 }));
+            Assert.Equal(new short[] { 0, 0, 0, 63, 0, 0, 37, 0, 0 }, diffs);
         }
 
         [Theory]
