@@ -73,13 +73,13 @@ namespace CorrectionAlgorithm
 
             // For example, 18 inputs give 2 points and 16 output bytes.
             int coefsGroupNum = coefsUInt16.Length / _singlePointCoefLengthCommon;
-            int F5GroupLength = _singlePointCoefLengthCommon - 1;
-            coefsByte = new byte[coefsGroupNum * F5GroupLength];
+            int pointByteLength = _singlePointCoefLengthCommon - 1;
+            coefsByte = new byte[coefsGroupNum * pointByteLength];
 
             // Bit widths per slot are 8,7,6,7,8,7,6,7,8, which is 64 bits per point. Each maximum
             // is the largest unsigned value of its width.
             short[] maxArr = new short[] { 255, 127, 63, 127, 255, 127, 63, 127, 255 };
-            short[] coefs9Bit = new short[] { 0, 0, 0, 0, 0, 0, 0, 0, 0 };
+            short[] clampedCoefs = new short[] { 0, 0, 0, 0, 0, 0, 0, 0, 0 };
             short originalValue = 0;
             short resultValue = 0;
             for (int i = 0; i < coefsGroupNum; i++)
@@ -103,19 +103,19 @@ namespace CorrectionAlgorithm
                     }
                     // The clamp keeps every value inside its bit width, so the masks below never
                     // drop significant bits.
-                    coefs9Bit[j] = GetRangeValue(resultValue, 0, maxArr[j]);
+                    clampedCoefs[j] = GetRangeValue(resultValue, 0, maxArr[j]);
                 }
 
                 // Values are laid end to end from the least significant bit upward. A value that
                 // crosses a byte boundary puts its low bits in the earlier byte.
-                coefsByte[i * F5GroupLength] = (byte)(coefs9Bit[0] & 0xff);
-                coefsByte[i * F5GroupLength + 1] = (byte)((coefs9Bit[1] & 0x7f) | ((coefs9Bit[2] & 0x00000001) << 7));
-                coefsByte[i * F5GroupLength + 2] = (byte)(((coefs9Bit[2] & 0x3e) >> 1) | ((coefs9Bit[3] & 0x07) << 5));
-                coefsByte[i * F5GroupLength + 3] = (byte)(((coefs9Bit[3] & 0x78) >> 3) | ((coefs9Bit[4] & 0x0f) << 4));
-                coefsByte[i * F5GroupLength + 4] = (byte)(((coefs9Bit[4] & 0xf0) >> 4) | ((coefs9Bit[5] & 0x0f) << 4));
-                coefsByte[i * F5GroupLength + 5] = (byte)(((coefs9Bit[5] & 0x70) >> 4) | ((coefs9Bit[6] & 0x1f) << 3));
-                coefsByte[i * F5GroupLength + 6] = (byte)(((coefs9Bit[6] & 0x20) >> 5) | ((coefs9Bit[7] & 0x7f) << 1));
-                coefsByte[i * F5GroupLength + 7] = (byte)(coefs9Bit[8] & 0xff);
+                coefsByte[i * pointByteLength] = (byte)(clampedCoefs[0] & 0xff);
+                coefsByte[i * pointByteLength + 1] = (byte)((clampedCoefs[1] & 0x7f) | ((clampedCoefs[2] & 0x00000001) << 7));
+                coefsByte[i * pointByteLength + 2] = (byte)(((clampedCoefs[2] & 0x3e) >> 1) | ((clampedCoefs[3] & 0x07) << 5));
+                coefsByte[i * pointByteLength + 3] = (byte)(((clampedCoefs[3] & 0x78) >> 3) | ((clampedCoefs[4] & 0x0f) << 4));
+                coefsByte[i * pointByteLength + 4] = (byte)(((clampedCoefs[4] & 0xf0) >> 4) | ((clampedCoefs[5] & 0x0f) << 4));
+                coefsByte[i * pointByteLength + 5] = (byte)(((clampedCoefs[5] & 0x70) >> 4) | ((clampedCoefs[6] & 0x1f) << 3));
+                coefsByte[i * pointByteLength + 6] = (byte)(((clampedCoefs[6] & 0x20) >> 5) | ((clampedCoefs[7] & 0x7f) << 1));
+                coefsByte[i * pointByteLength + 7] = (byte)(clampedCoefs[8] & 0xff);
             }
 
             return true;
@@ -145,15 +145,15 @@ namespace CorrectionAlgorithm
             int coefsGroupNum = coefsUInt16.Length / _singlePointCoefLengthPAM;
             // Three 7-bit values use 21 bits. They fit in three bytes, and a fourth zero byte pads
             // each point to four.
-            int F5GroupLength = _singlePointCoefLengthPAM + 1;
-            coefsByte = new byte[coefsGroupNum * F5GroupLength];
+            int pointByteLength = _singlePointCoefLengthPAM + 1;
+            coefsByte = new byte[coefsGroupNum * pointByteLength];
 
             //渐近线处理小于 0 ，幅度 0-256dBm 与功率同步
             short[] maxArr = new short[] { 63, 63, 63 };
             // The signed range -64..63 is exactly 7-bit two's complement. Masking with 0x7f keeps
             // the sign bit, so negative offsets survive the packing.
             short[] minArr = new short[] { -64, -64, -64 };
-            short[] coefs9Bit = new short[_singlePointCoefLengthPAM];
+            short[] clampedCoefs = new short[_singlePointCoefLengthPAM];
             short originalValue = 0;
             short resultValue = 0;
             for (int i = 0; i < coefsGroupNum; i++)
@@ -171,14 +171,14 @@ namespace CorrectionAlgorithm
                     {
                         resultValue = (short)(originalValue >> (shiftArrU2[j]));
                     }
-                    coefs9Bit[j] = GetRangeValue(resultValue, minArr[j], maxArr[j]);
+                    clampedCoefs[j] = GetRangeValue(resultValue, minArr[j], maxArr[j]);
                 }
 
-                coefsByte[i * F5GroupLength] = (byte)((coefs9Bit[0] & 0x7f) | ((coefs9Bit[1] & 0x00000001) << 7));
-                coefsByte[i * F5GroupLength + 1] = (byte)(((coefs9Bit[1] & 0x7e) >> 1) | ((coefs9Bit[2] & 0x03) << 6));
+                coefsByte[i * pointByteLength] = (byte)((clampedCoefs[0] & 0x7f) | ((clampedCoefs[1] & 0x00000001) << 7));
+                coefsByte[i * pointByteLength + 1] = (byte)(((clampedCoefs[1] & 0x7e) >> 1) | ((clampedCoefs[2] & 0x03) << 6));
                 // Byte 2 holds only bits 2..6 of the third value. Its top three bits stay zero.
-                coefsByte[i * F5GroupLength + 2] = (byte)(((coefs9Bit[2] & 0x7c) >> 2));
-                coefsByte[i * F5GroupLength + 3] = 0x00;
+                coefsByte[i * pointByteLength + 2] = (byte)(((clampedCoefs[2] & 0x7c) >> 2));
+                coefsByte[i * pointByteLength + 3] = 0x00;
             }
 
             return true;
