@@ -215,15 +215,15 @@ namespace CorrectionAlgorithm
                 }
 
                 //输入校正系数的总个数
-                int signleCoefNum = _singlePointCoefLengthMultiLayer * (multiLayerLayerNum + dynamicLayerNum);
+                int singleCoefNum = _singlePointCoefLengthMultiLayer * (multiLayerLayerNum + dynamicLayerNum);
 
                 //不整除报错
-                if (coefsUInt16.Length % signleCoefNum != 0){
+                if (coefsUInt16.Length % singleCoefNum != 0){
                     return false;
                 }
 
                 //总个数除以每个点的个数求出有几个点
-                int groupNum = coefsUInt16.Length / signleCoefNum;
+                int groupNum = coefsUInt16.Length / singleCoefNum;
                 //计算最终的一个点的系数个数
                 int groupLength = _singlePointCoefLengthByte * groupNum;
                 // The output size depends only on the point count, never on the layer count: every
@@ -243,13 +243,13 @@ namespace CorrectionAlgorithm
                 {
                     //取多层的每个点系数
                     UInt16[] multiLayerCoefsUInt16 = new ushort[multiLayerLayerNum * _singlePointCoefLengthMultiLayer];
-                    UInt16[] dynaticCoefsUInt16 = new ushort[dynamicLayerNum * _singlePointCoefLengthMultiLayer];
+                    UInt16[] dynamicCoefsUInt16 = new ushort[dynamicLayerNum * _singlePointCoefLengthMultiLayer];
                     // Always 21 slots, so unused layers pack as zero. Slots 18..20 are reserved
                     // for the dynamic reference layer.
                     short[] multiLayerResultCoefsUInt16 = new short[_singlePointCoefLengthMultiLayer * _layerNumMax];
-                    for (int j = 0; j < signleCoefNum; j++)
+                    for (int j = 0; j < singleCoefNum; j++)
                     {
-                        UInt16 uint16Value = coefsUInt16[i * signleCoefNum + j];
+                        UInt16 uint16Value = coefsUInt16[i * singleCoefNum + j];
                         // The first multiLayerLayerNum×3 values of each point are multi-layer. The
                         // rest are dynamic.
                         if (j < multiLayerLayerNum * _singlePointCoefLengthMultiLayer)
@@ -258,7 +258,7 @@ namespace CorrectionAlgorithm
                         }
                         else
                         {
-                            dynaticCoefsUInt16[j - multiLayerLayerNum * _singlePointCoefLengthMultiLayer] = uint16Value;
+                            dynamicCoefsUInt16[j - multiLayerLayerNum * _singlePointCoefLengthMultiLayer] = uint16Value;
                         }
                     }
 
@@ -290,33 +290,33 @@ namespace CorrectionAlgorithm
                         outLength = (int)secondCoefsUInt16.Length;
                     }
 
-                    short[] dynaticFirstCoefsUInt16;
+                    short[] dynamicFirstCoefsUInt16;
                     if (dynamicLayerNum > 0)
                     {
-                        if (!FirstMultiLayerCompress(dynaticCoefsUInt16, out dynaticFirstCoefsUInt16, dynamicBaseArrU12,
+                        if (!FirstMultiLayerCompress(dynamicCoefsUInt16, out dynamicFirstCoefsUInt16, dynamicBaseArrU12,
                             dynamicShiftArrU2, dynamicLayerNum, maxArr))
                         {
                             return false;
                         }
 
-                        short[] dynaticSecondCoefsUInt16;
-                        SecondMultiLayerCompress(dynaticFirstCoefsUInt16, out dynaticSecondCoefsUInt16, dynamicLayerNum, maxFirstArr, minFirstArr);
-                        if (dynaticSecondCoefsUInt16 == null || dynaticSecondCoefsUInt16.Length != dynaticFirstCoefsUInt16.Length)
+                        short[] dynamicSecondCoefsUInt16;
+                        SecondMultiLayerCompress(dynamicFirstCoefsUInt16, out dynamicSecondCoefsUInt16, dynamicLayerNum, maxFirstArr, minFirstArr);
+                        if (dynamicSecondCoefsUInt16 == null || dynamicSecondCoefsUInt16.Length != dynamicFirstCoefsUInt16.Length)
                         {
                             return false;
                         }
                         // Skips the dynamic layer's own absolute reference values. Only its
                         // differences go into the middle slots.
-                        for (int g = _singlePointCoefLengthMultiLayer; g < dynaticSecondCoefsUInt16.Length; g++)
+                        for (int g = _singlePointCoefLengthMultiLayer; g < dynamicSecondCoefsUInt16.Length; g++)
                         {
-                            multiLayerResultCoefsUInt16[outLength] = (short)dynaticSecondCoefsUInt16[g];
+                            multiLayerResultCoefsUInt16[outLength] = (short)dynamicSecondCoefsUInt16[g];
                             outLength++;
                         }
                         // The dynamic absolute reference goes to the final three 9-bit slots. This
                         // keeps its three values in order at the end of the block.
-                        multiLayerResultCoefsUInt16[multiLayerResultCoefsUInt16.Length - 1] = (short)dynaticSecondCoefsUInt16[2];
-                        multiLayerResultCoefsUInt16[multiLayerResultCoefsUInt16.Length - 2] = (short)dynaticSecondCoefsUInt16[1];
-                        multiLayerResultCoefsUInt16[multiLayerResultCoefsUInt16.Length - 3] = (short)dynaticSecondCoefsUInt16[0];//这里保证顺序一致
+                        multiLayerResultCoefsUInt16[multiLayerResultCoefsUInt16.Length - 1] = (short)dynamicSecondCoefsUInt16[2];
+                        multiLayerResultCoefsUInt16[multiLayerResultCoefsUInt16.Length - 2] = (short)dynamicSecondCoefsUInt16[1];
+                        multiLayerResultCoefsUInt16[multiLayerResultCoefsUInt16.Length - 3] = (short)dynamicSecondCoefsUInt16[0];//这里保证顺序一致
                     }
 
                     // Slots 0..2 pack as 9 bits. Slots 3..17 pack as 7 bits. Slots 18..20 pack as
