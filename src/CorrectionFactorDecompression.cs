@@ -283,11 +283,11 @@ namespace CorrectionAlgorithm
                         }
                         for (int g = 0; g < secondCoefsUInt16.Length; g++)
                         {
-                            multiLayerResultCoefsUInt16[g] = (short)secondCoefsUInt16[g];
+                            multiLayerResultCoefsUInt16[g] = secondCoefsUInt16[g];
                         }
                         // The next free slot comes right after the multi-layer block: the
                         // reference layer plus one difference per remaining layer.
-                        outLength = (int)secondCoefsUInt16.Length;
+                        outLength = secondCoefsUInt16.Length;
                     }
 
                     short[] dynamicFirstCoefsUInt16;
@@ -309,14 +309,14 @@ namespace CorrectionAlgorithm
                         // differences go into the middle slots.
                         for (int g = _singlePointCoefLengthMultiLayer; g < dynamicSecondCoefsUInt16.Length; g++)
                         {
-                            multiLayerResultCoefsUInt16[outLength] = (short)dynamicSecondCoefsUInt16[g];
+                            multiLayerResultCoefsUInt16[outLength] = dynamicSecondCoefsUInt16[g];
                             outLength++;
                         }
                         // The dynamic absolute reference goes to the final three 9-bit slots. This
                         // keeps its three values in order at the end of the block.
-                        multiLayerResultCoefsUInt16[multiLayerResultCoefsUInt16.Length - 1] = (short)dynamicSecondCoefsUInt16[2];
-                        multiLayerResultCoefsUInt16[multiLayerResultCoefsUInt16.Length - 2] = (short)dynamicSecondCoefsUInt16[1];
-                        multiLayerResultCoefsUInt16[multiLayerResultCoefsUInt16.Length - 3] = (short)dynamicSecondCoefsUInt16[0];//这里保证顺序一致
+                        multiLayerResultCoefsUInt16[multiLayerResultCoefsUInt16.Length - 1] = dynamicSecondCoefsUInt16[2];
+                        multiLayerResultCoefsUInt16[multiLayerResultCoefsUInt16.Length - 2] = dynamicSecondCoefsUInt16[1];
+                        multiLayerResultCoefsUInt16[multiLayerResultCoefsUInt16.Length - 3] = dynamicSecondCoefsUInt16[0];//这里保证顺序一致
                     }
 
                     // Slots 0..2 pack as 9 bits. Slots 3..17 pack as 7 bits. Slots 18..20 pack as
