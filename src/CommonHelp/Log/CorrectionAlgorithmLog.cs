@@ -37,8 +37,7 @@ namespace CorrectionAlgorithm.CommonHelp.Log
             {
                 try
                 {
-                    string log = s_instance.GetLogPath();
-                    s_instance.WriteLine(log, "Debug", content);
+                    s_instance.WriteLine(s_instance.GetLogPath(), "Debug", content);
                 }
                 catch {
                 }
@@ -51,8 +50,7 @@ namespace CorrectionAlgorithm.CommonHelp.Log
             {
                 try
                 {
-                    string log = s_instance.GetLogPath();
-                    s_instance.WriteLine(log, "Warn ", content);
+                    s_instance.WriteLine(s_instance.GetLogPath(), "Warn ", content);
                 }
                 catch
                 {
@@ -66,8 +64,7 @@ namespace CorrectionAlgorithm.CommonHelp.Log
             {
                 try
                 {
-                    string log = s_instance.GetLogPath();
-                    s_instance.WriteLine(log, "Error", content);
+                    s_instance.WriteLine(s_instance.GetLogPath(), "Error", content);
                 }
                 catch { 
                 }
