@@ -10,7 +10,7 @@ namespace CorrectionAlgorithm.CommonHelp.Log
         /// <summary>
         /// Log files whose dated name is at least this many days old are deleted.
         /// </summary>
-        private readonly int C_MaxLogFileCount = 30;//保存30天内的日志文件，超过30天则清理
+        private readonly int C_LogSaveDays = 30;//保存30天内的日志文件，超过30天则清理
 
         private string m_logFileDir = string.Empty;
         protected BaseLog(string rootPath, string logFolderName)
@@ -37,7 +37,7 @@ namespace CorrectionAlgorithm.CommonHelp.Log
             {
                 // Cleanup runs only when a day's file is first created, so at most once per new
                 // file rather than on every write.
-                ClearLogFiles(m_logFileDir, C_MaxLogFileCount);
+                ClearLogFiles(m_logFileDir, C_LogSaveDays);
                 fileInfo.Create().Close();
             }
             // Seeking to the end appends to the file. ReadWrite sharing lets the file stay open in
@@ -57,7 +57,7 @@ namespace CorrectionAlgorithm.CommonHelp.Log
             FileInfo fileInfo = new FileInfo(filePath);
             if (!fileInfo.Exists)
             {
-                ClearLogFiles(m_logFileDir, C_MaxLogFileCount);
+                ClearLogFiles(m_logFileDir, C_LogSaveDays);
                 fileInfo.Create().Close();
             }
             using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Write, FileShare.ReadWrite))
@@ -79,7 +79,7 @@ namespace CorrectionAlgorithm.CommonHelp.Log
             }
         }
 
-        private void ClearLogFiles(string logRootPath, int saveCount)
+        private void ClearLogFiles(string logRootPath, int saveDays)
         {
             // Also scans subfolders. Any file whose name minus ".log" is eight characters is
             // treated as a date.
@@ -97,7 +97,7 @@ namespace CorrectionAlgorithm.CommonHelp.Log
                             // Rebuilds the name as yyyy-MM-dd so that DateTime.Parse can read it.
                             dateStr = dateStr.Substring(0, 4) + "-" + dateStr.Substring(4, 2) + "-" + dateStr.Substring(6, 2);
                             //天数差大于等于保存天数，则清理掉该日志文件：30天内的日志全部保留，超过30天的日志直接删除
-                            if (DateTime.Now.Subtract(DateTime.Parse(dateStr)).Days >= saveCount)
+                            if (DateTime.Now.Subtract(DateTime.Parse(dateStr)).Days >= saveDays)
                             {
                                 DeleteFile(fileName);
                             }
